@@ -1,0 +1,34 @@
+namespace MeldaLor.GalreraMessagesProvider
+{
+    /// <summary>
+    /// Categorises the messages passed back to the message processing layers
+    /// after message has been decoded by the GALRERAMessageDecode layer
+    /// which filters and delivers them to the client layer
+    /// </summary>
+    public enum E_MessageType
+    {
+        /// <summary>
+        /// Only this category carries a request or response for the client layer; the others report
+        /// link state, traces or module details.
+        /// </summary>
+        RequestAndResonse,    // post message to the layer
+        GalreraTrace,             // GALRERA generated trace
+        LinkOn,               // GALRERA has connected
+        LinkDown,             // GALRERA has disconnected
+        InternetReady,        // Web server has been setup
+        Identity              // WIFI module identity
+    }
+
+    /// <summary>
+    /// Indicates outcome of a text to GALRERA_Project conversion session
+    /// </summary>
+    public enum E_MessageResult
+    {
+        /// <summary>
+        /// Error, Ok and Reset are the only outcomes a conversion session can report.
+        /// </summary>
+        Error,                // the translation process was unable to process a message
+        Ok,                   // all messages were successfully processed and converted
+        Reset                 // reboot the equipment
+    }
+}

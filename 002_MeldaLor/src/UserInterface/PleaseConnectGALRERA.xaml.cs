@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using MeldaLor.Helpers;
+using MeldaLor.ToolHandlers;
+using MeldaLor.XMLSerializers;
+using MeldaLor.FileManager;
+using Infralution.Localization.Wpf;
+using MeldaLor.UserInterface;
+
+namespace MeldaLor.UserInterface
+{
+    /// <summary>
+    /// Interaction logic for PleaseConnectGALRERA.xaml
+    /// </summary>
+    public partial class PleaseConnectGALRERA : BasePage
+    {
+        public PleaseConnectGALRERA()
+        {
+            // Loads the XAML and creates label1; nothing in this class sets its content.
+            InitializeComponent();
+        }
+    }
+}
