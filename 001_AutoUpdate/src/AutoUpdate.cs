@@ -102,7 +102,9 @@ namespace AutoUpdate
         private static void AskCredential(AutoUpdate_Callback a_callback)
         {
             AskForm form = new AskForm(a_callback);
-            Application.Run(form);
+            // A remembered "cancel" closes the form in its constructor.
+            if (!form.IsDisposed)
+                Application.Run(form);
         }
 
         private static void ProxyInfoRetrieved()

@@ -42,7 +42,7 @@ namespace AutoUpdate
                 DirectoryInfo l_path = new DirectoryInfo(Path.Combine(AutoUpdate.APPLICATIONDIR, "Update"));
                 try
                 {
-                    if (l_path.Attributes == FileAttributes.ReadOnly)
+                    if ((l_path.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                     {
                         l_path.Attributes = FileAttributes.Normal;
                     }
@@ -123,6 +123,20 @@ namespace AutoUpdate
                     l_writer.WriteLine("call 7za.exe x Update.zip -oUpdate -y > nul");
                     l_writer.WriteLine("if errorlevel 1 goto bestaatloguitpakken");
                     l_writer.WriteLine("del Update.zip > nul");
+                    l_writer.WriteLine("goto:eof");
+                    l_writer.WriteLine("");
+                    l_writer.WriteLine(":kopieer");
+                    l_writer.WriteLine("cd Update");
+                    l_writer.WriteLine("call \"%loc%%slash%CopyUpdate.bat\"");
+                    l_writer.WriteLine("cd \"%loc%\"");
+                    l_writer.WriteLine("goto:eof");
+                    l_writer.WriteLine("");
+                    l_writer.WriteLine(":delete");
+                    l_writer.WriteLine("rmdir /s/q Update");
+                    l_writer.WriteLine("goto:eof");
+                    l_writer.WriteLine("");
+                    l_writer.WriteLine(":einde");
+                    l_writer.WriteLine("exit");
                 }
             }
         }
