@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Management;
-using Communication;
 
 
 namespace MeldaLor.GALRERAAccess

@@ -1,6 +1,5 @@
 using System.Management;
 using System.Threading;
-using MeldaLor.Specification;
 
 namespace MeldaLor.GALRERAAccess
 {

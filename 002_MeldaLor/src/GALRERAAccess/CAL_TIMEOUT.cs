@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
-using Tulip;
 using MeldaLor.RequestController;
-using MeldaLor.UserInterface.Dialogs;
 using Infralution.Localization.Wpf;
 
 namespace MeldaLor.GALRERAAccess {

@@ -16,7 +16,9 @@ namespace MeldaLor.GalreraMessagesProvider
         LinkOn,               // GALRERA has connected
         LinkDown,             // GALRERA has disconnected
         InternetReady,        // Web server has been setup
-        Identity              // WIFI module identity
+        Identity,             // WIFI module identity
+        RequestOnly,          // a request that expects no response
+        ResponseOnly          // a response that was not requested
     }
 
     /// <summary>
@@ -25,10 +27,12 @@ namespace MeldaLor.GalreraMessagesProvider
     public enum E_MessageResult
     {
         /// <summary>
-        /// Error, Ok and Reset are the only outcomes a conversion session can report.
+        /// Abort and Failed are set when a command got no answer, Abort while a reset was running.
         /// </summary>
         Error,                // the translation process was unable to process a message
         Ok,                   // all messages were successfully processed and converted
-        Reset                 // reboot the equipment
+        Reset,                // reboot the equipment
+        Abort,                // no answer while the equipment was being reset
+        Failed                // a command got no answer
     }
 }

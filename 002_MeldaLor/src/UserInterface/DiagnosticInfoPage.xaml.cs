@@ -160,10 +160,10 @@ namespace MeldaLor.UserInterface{
 
                 }
 
-                // The writer stays open while the mail dialog is shown and is only closed in
-                // finally, after ShowDialog returns.
+                // Flushed before the mail dialog attaches the file; closed in finally.
                 file = File.CreateText(filename);
                 file.Write(txt_box_diag.Text);
+                file.Flush();
 
                 //now show email dialog
                 MapiMailMessage message = new MapiMailMessage("Diagnostic info");
@@ -229,7 +229,7 @@ namespace MeldaLor.UserInterface{
                     // Runs for every Ok response, so an empty report keeps both buttons disabled.
                     UpdateButtons();
                 }
-                else if (a_message.RESPONSE_RESULT == E_MessageResult.Error_internal)
+                else if (a_message.RESPONSE_RESULT == E_MessageResult.Failed)
                 {
                     // Queued to the thread pool so UpdateGui returns and the lock is released
                     // while the message box is shown. The text uses the current UI culture.

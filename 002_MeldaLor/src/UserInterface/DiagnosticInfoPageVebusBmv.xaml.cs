@@ -115,10 +115,10 @@ namespace MeldaLor.UserInterface
                         file.Delete();
                 }
 
-                // The writer is still open while the mail dialog shows; it is flushed and closed
-                // only in finally.
+                // Flushed before the mail dialog attaches the file; closed in finally.
                 writer = File.CreateText(fileName);
 			    writer.Write(this.txt_box_diag.Text);
+			    writer.Flush();
 				MapiMailMessage message = new MapiMailMessage("Diagnostic info");
 				message.Files.Add(fileName);
 				message.ShowDialog();
@@ -171,7 +171,7 @@ namespace MeldaLor.UserInterface
                 UpdateButtons();
 
             }
-            else if (a_message.RESPONSE_RESULT == E_MessageResult.NACK) // Write failed
+            else if (a_message.RESPONSE_RESULT == E_MessageResult.Failed) // Write failed
             {
                 // The message box is raised from a pool thread so this handler returns without
                 // waiting on the user.

@@ -65,12 +65,12 @@ namespace MeldaLor.UserInterface
                             break;
                     }
                 }
-                else if (a_message.RESPONSE_RESULT == E_MessageResult.NotOk)
+                else if (a_message.RESPONSE_RESULT == E_MessageResult.Failed)
                 {
                     ThreadPool.QueueUserWorkItem(new WaitCallback(Request_Response_Handler.INSTANCE.DispatchMessageBox), m_rm.GetString("RECEIVE_NOT_OK", CultureManager.UICulture));
                 }
 
-                // Enables the button again on any result, including NotOk, after bt_fac_Click
+                // Enables the button again on any result, including Failed, after bt_fac_Click
                 // disabled it.
                 bt_fac.IsEnabled = true;
             }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using MeldaLor.RequestController;
-using MeldaLor.Utilities;
 using MeldaLor.GalreraMessagesProvider;
 using MeldaLor.UserInterface.Forms;
 using Infralution.Localization.Wpf;

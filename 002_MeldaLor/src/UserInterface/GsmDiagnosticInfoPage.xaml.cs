@@ -146,9 +146,10 @@ namespace MeldaLor.UserInterface
           }
         }
 
-        // The writer stays open until finally runs, which happens after the mail dialog returns.
+        // Flushed before the mail dialog attaches the file; closed in finally.
         sw = File.CreateText(filename);
         sw.Write(txt_box_diag.Text);
+        sw.Flush();
         MapiMailMessage email = new MapiMailMessage("Diagnostic info");
         email.Files.Add(filename);
         email.ShowDialog();
@@ -174,7 +175,7 @@ namespace MeldaLor.UserInterface
       // Locks on the page instance so that concurrent calls apply one message at a time.
       lock (this)
       {
-        // Text and buttons change only on Ok. NotOk shows a localized error on a pool thread, and
+        // Text and buttons change only on Ok. Failed shows a localized error on a pool thread, and
         // any other result is ignored.
         if (a_message.RESPONSE_RESULT == E_MessageResult.Ok)
         {
@@ -205,7 +206,7 @@ namespace MeldaLor.UserInterface
           UpdateButtons();
         }
         // Problems reading back
-        else if (a_message.RESPONSE_RESULT == E_MessageResult.NotOk)
+        else if (a_message.RESPONSE_RESULT == E_MessageResult.Failed)
         {
           // start a new thread to dispatch the error-message
           ThreadPool.QueueUserWorkItem(new

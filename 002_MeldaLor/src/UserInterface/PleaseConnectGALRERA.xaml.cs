@@ -1,9 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using MeldaLor.Helpers;
-using MeldaLor.ToolHandlers;
-using MeldaLor.XMLSerializers;
-using MeldaLor.FileManager;
 using Infralution.Localization.Wpf;
 using MeldaLor.UserInterface;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
-using SerialNET;
 using System.Windows;
 
 namespace MeldaLor.UserInterface
