@@ -43,12 +43,12 @@ namespace MeldaLor.GalreraMessagesProvider
         {
             bool success = true;
 
-            string strData = GetNextParameter(ref a_data);
+            string strData = GetNextParameter(ref a_data, "+VV:");
             // Stops at the first fragment that fails to parse; later fragments are left unread.
             while (strData != "" && success != false)
             {
                 success = ParseFirmwareParameter(a_table, strData);
-                strData = GetNextParameter(ref a_data);
+                strData = GetNextParameter(ref a_data, "+VV:");
             }
             return success;
         }
@@ -56,11 +56,11 @@ namespace MeldaLor.GalreraMessagesProvider
         private bool ParseAllParameters( Hashtable a_table, ref string a_data)
         {
             bool success = true;
-            string strData = GetNextParameter(ref a_data);
+            string strData = GetNextParameter(ref a_data, "+VREG:");
             while (strData != "" && success != false)
             {
                 success = ParseParameter(a_table, strData);
-                strData = GetNextParameter(ref a_data);
+                strData = GetNextParameter(ref a_data, "+VREG:");
             }
             return success;
         }
@@ -76,14 +76,14 @@ namespace MeldaLor.GalreraMessagesProvider
             }
             return success;
         }
-        private string GetNextParameter(ref string a_string)
+        private string GetNextParameter(ref string a_string, string a_tag)
         {
             string strOut;
             if (a_string != "")
             {
-                // Searching from index 1 skips the +VREG: tag at the very start, so each chunk
-                // runs from one tag up to the next.
-                int idx = a_string.IndexOf("+VREG:",1);
+                // Searching from index 1 skips the tag at the very start, so each chunk runs from
+                // one tag up to the next.
+                int idx = a_string.IndexOf(a_tag,1);
                 if (idx != -1)
                 {
                     strOut = a_string.Substring(0, idx);

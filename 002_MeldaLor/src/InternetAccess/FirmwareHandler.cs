@@ -39,11 +39,12 @@ namespace MeldaLor.InternetAccess
         }
 
         //for language
-        private static System.Resources.ResourceManager m_rm;
+        private static System.Resources.ResourceManager m_rm = new System.Resources.ResourceManager(
+                             "MeldaLor.Properties.Resources",
+                           typeof(FirmwareHandler).Assembly);
 
         /// <summary>
-        /// Only this constructor sets m_rm. If no instance is ever created, the static methods that
-        /// use m_rm hit a null.
+        /// m_rm is also set where it is declared, so the static methods have it without an instance.
         /// </summary>
         public FirmwareHandler()
         {
@@ -97,15 +98,15 @@ namespace MeldaLor.InternetAccess
             IWebProxy currentProxy = myWebRequest.Proxy;
 
           
-                // When credentials are already set, no dialog is shown and the callback is never
-                // invoked, so the download does not start.
+                // When credentials are already set, no dialog is shown and the callback answers
+                // true at once.
                 if (s_proxy_user == "" && s_proxy_password == "")
                 {
                     // Create a new thread and have it call a void method that takes no parameters.
                     ThreadStart threadStart = delegate()
                     {
 
-                        ProxyWindow pw = new ProxyWindow(currentProxy.GetProxy(myWebRequest.RequestUri).ToString(), myWebRequest, response);
+                        ProxyWindow pw = new ProxyWindow(currentProxy.GetProxy(myWebRequest.RequestUri).ToString(), myWebRequest, response, a_callback);
                         pw.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                         pw.Show();
                         pw.Closed += delegate(Object sender2, EventArgs e2)
@@ -123,6 +124,10 @@ namespace MeldaLor.InternetAccess
                     // WPF windows need an STA thread.
                     actionThread.SetApartmentState(ApartmentState.STA);
                     actionThread.Start();
+                }
+                else
+                {
+                    a_callback(true);
                 }
             
         }
@@ -256,7 +261,7 @@ namespace MeldaLor.InternetAccess
             try
             {
                 //the firmware file has to end up inside the firmware directory
-                string firmwareDirectory = Path.GetFullPath(FirmwareHandler.FIRMWARE_DIRECTORY).TrimEnd('\\') + "\\";
+                string firmwareDirectory = Path.GetFullPath(FirmwareHandler.FIRMWARE_DIRECTORY).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 // The file name comes from the downloaded overview. Resolving the full path and
                 // requiring the firmware directory prefix rejects names like "..\x" that would
                 // write outside it.

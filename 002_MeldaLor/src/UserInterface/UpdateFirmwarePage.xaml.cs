@@ -235,7 +235,7 @@ namespace MeldaLor.UserInterface
         private static void RetrieveProxyInfo()
         {
             //ask proxy info on a separate thread
-            ThreadPool.QueueUserWorkItem(DispatchAskProxyInfo);
+            ThreadPool.QueueUserWorkItem(DispatchAskProxyInfo, HANDLER_PROXY_INFO_RETRIEVED);
         }
 
 
