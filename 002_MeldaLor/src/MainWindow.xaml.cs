@@ -65,12 +65,12 @@ namespace MeldaLor
             // + Create all the sub-pages, handing over the reference to the menu-item that triggers them.
             pages.Add(PageType.CONNECT_GALRERA, new UiPage(null, new PleaseConnectGALRERA()));
             // Each selector is the TreeViewItem from the XAML; GetPage(TreeViewItem) maps a
-            // clicked item back to its page by reference. Stored_traces has no entry, so selecting
-            // it finds no page.
+            // clicked item back to its page by reference.
             pages.Add(PageType.GENERAL_SETTINGS, new UiPage(this.Change_General_Settings, new GeneralSettingsPage()));
             pages.Add(PageType.GSM_SETTINGS, new UiPage(this.Change_GSM_Settings, new GSM_SettingsPage()));
             pages.Add(PageType.NETWORK_SETTINGS, new UiPage(this.Change_Network_Settings, new NetworkSettingsPage()));
             pages.Add(PageType.FACTORY_SETTINGS, new UiPage(this.Restore_Factory_Settings, new FactorySettingPage()));
+            pages.Add(PageType.UPDATE_FIRMWARE, new UiPage(this.Update_Firmware, new UpdateFirmwarePage()));
 
             // Diagnostic pages follow the same pattern; their selectors live in
             // Diagnostic_actions, which SetSelectedItems also clears.
@@ -78,6 +78,8 @@ namespace MeldaLor
             pages.Add(PageType.DIAGNOSTIC_INFO_VEBUS_BMV, new UiPage(this.Show_diag_VEBus_BMV, new DiagnosticInfoPageVebusBmv()));
             pages.Add(PageType.DIAGNOSTIC_INFO_GPRS, new UiPage(this.Show_diag_GPRS, new DiagnosticInfoPageGprs()));
             pages.Add(PageType.DIAGNOSTIC_INFO_SMS, new UiPage(this.Show_diag_GSM, new DiagnosticInfoPageGsm()));
+            pages.Add(PageType.STORED_TRACES, new UiPage(this.Stored_traces, new StoreTracesPage()));
+            pages.Add(PageType.LIVE_SMS_TRACE, new UiPage(this.Live_SMS_trace, new LiveSMSTracePage()));
 
             // Set the default startup page.
             l_currentPage = GetPage(DefaultPage);

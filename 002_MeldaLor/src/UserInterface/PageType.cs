@@ -19,5 +19,8 @@ namespace MeldaLor.UserInterface
     DIAGNOSTIC_INFO_GPRS = 0x7,
     DIAGNOSTIC_INFO_SMS = 0x8,
     EXPORT_FLASH_LOG = 0x9,
+    UPDATE_FIRMWARE = 0xA,
+    STORED_TRACES = 0xB,
+    LIVE_SMS_TRACE = 0xC,
   }
 }
