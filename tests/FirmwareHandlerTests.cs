@@ -35,5 +35,21 @@ namespace Galrera.Tests
                 Assert.Equal(l_overview, l_stored);
             }
         }
+
+        [Fact]
+        public void AskProxyInfo_KnownCredentials_AnswersTrueAtOnce()
+        {
+            object l_answer = null;
+            FirmwareHandler.s_proxy_user = "user";
+            try
+            {
+                FirmwareHandler.AskProxyInfo(a_answer => l_answer = a_answer);
+            }
+            finally
+            {
+                FirmwareHandler.s_proxy_user = "";
+            }
+            Assert.Equal(true, l_answer);
+        }
     }
 }
