@@ -54,6 +54,23 @@ namespace Galrera.Tests
         }
 
         [Fact]
+        public void UpdateCheck_OffersOnlyAHigherVersionOfTheRunningProgram()
+        {
+            MethodInfo l_needToUpdate = typeof(AutoUpdate.AutoUpdate).GetMethod("NeedToUpdate", BindingFlags.NonPublic | BindingFlags.Static);
+            string l_exe = Path.GetFileName(Application.ExecutablePath);
+            using (LocalServer l_server = new LocalServer())
+            {
+                SetField("s_remoteUri", l_server.BaseAddress);
+                SetField("s_UpdateFileName", "Update.txt");
+                l_server.Add("/Update.txt", Encoding.ASCII.GetBytes(l_exe + ";9.1.0.0;Update.zip\r\n"));
+                Assert.True((bool)l_needToUpdate.Invoke(null, null));
+                Assert.Equal("Update.zip", AutoUpdate.AutoUpdate.DOWNLOADFILENAME);
+                l_server.Add("/Update.txt", Encoding.ASCII.GetBytes(l_exe + ";0.0.0.1;Update.zip\r\n"));
+                Assert.False((bool)l_needToUpdate.Invoke(null, null));
+            }
+        }
+
+        [Fact]
         public void ProxyDialog_CancelRemembersTheChoiceAndOkSetsTheCredentials()
         {
             RememberCancel(false);

@@ -45,7 +45,7 @@ namespace AutoUpdate
             // 
             this.UserName.Location = new System.Drawing.Point(100, 35);
             this.UserName.Name = "UserName";
-            this.UserName.Size = new System.Drawing.Size(180, 20);
+            this.UserName.Size = new System.Drawing.Size(220, 20);
             this.UserName.TabIndex = 0;
             // 
             // lblPassword
@@ -59,7 +59,7 @@ namespace AutoUpdate
             // 
             this.Password.Location = new System.Drawing.Point(100, 61);
             this.Password.Name = "Password";
-            this.Password.Size = new System.Drawing.Size(180, 20);
+            this.Password.Size = new System.Drawing.Size(220, 20);
             this.Password.TabIndex = 1;
             this.Password.UseSystemPasswordChar = true;
             // 
@@ -73,7 +73,7 @@ namespace AutoUpdate
             // 
             // OK
             // 
-            this.OK.Location = new System.Drawing.Point(124, 115);
+            this.OK.Location = new System.Drawing.Point(164, 115);
             this.OK.Name = "OK";
             this.OK.Size = new System.Drawing.Size(75, 23);
             this.OK.TabIndex = 3;
@@ -82,7 +82,7 @@ namespace AutoUpdate
             // 
             // cancelButton
             // 
-            this.cancelButton.Location = new System.Drawing.Point(205, 115);
+            this.cancelButton.Location = new System.Drawing.Point(245, 115);
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Size = new System.Drawing.Size(75, 23);
             this.cancelButton.TabIndex = 4;
@@ -93,7 +93,7 @@ namespace AutoUpdate
             // 
             this.AcceptButton = this.OK;
             this.CancelButton = this.cancelButton;
-            this.ClientSize = new System.Drawing.Size(294, 150);
+            this.ClientSize = new System.Drawing.Size(334, 150);
             this.Controls.Add(this.lblInfo);
             this.Controls.Add(this.lblUserName);
             this.Controls.Add(this.UserName);

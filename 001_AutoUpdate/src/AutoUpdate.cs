@@ -206,7 +206,7 @@ namespace AutoUpdate
             Version found;
             if (!Version.TryParse(items[1], out found))
                 return false;
-            if ((Application.StartupPath.ToLower() + "\\" + items[0].ToLower() == Application.ExecutablePath.ToLower()) && (found.CompareTo(langoustineversion) > 0))
+            if ((Application.StartupPath.ToLower() + Path.DirectorySeparatorChar + items[0].ToLower() == Application.ExecutablePath.ToLower()) && (found.CompareTo(langoustineversion) > 0))
             {
                 if (items[2].IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                     return false;
