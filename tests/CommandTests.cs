@@ -70,10 +70,11 @@ namespace Galrera.Tests
             Assert.Equal("192.0.2.1", l_eth["GW"]);
 
             GalreraCommand l_params = new GalreraCommand("read_all_param");
-            Assert.True(Device.Reply(l_params, "AT+VREG=1", "+VREG: \"say \\\"hi\\\" c:\\\\x\",\"smtp.subject\"", "+VREG: \"0\",\"eth.dhcpEnabled\"", "OK"));
+            Assert.True(Device.Reply(l_params, "AT+VREG=1", "+VREG: \"say \\\"hi\\\" c:\\\\x\",\"smtp.subject\"", "+VREG: \"" + GalreraCommand.Escape(@"C:\new\") + "\",\"smtp.pass\"", "+VREG: \"0\",\"eth.dhcpEnabled\"", "OK"));
             l_table = new Hashtable();
             Assert.True(l_params.GetParameterDictionary(l_table));
             Assert.Equal("say \"hi\" c:\\x", l_table["smtp.subject"]);
+            Assert.Equal(@"C:\new\", l_table["smtp.pass"]);
             Assert.Equal("0", l_table["eth.dhcpEnabled"]);
         }
 

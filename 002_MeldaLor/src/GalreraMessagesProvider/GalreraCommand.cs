@@ -153,11 +153,11 @@ namespace MeldaLor.GalreraMessagesProvider
                 int idxOfClosingQuote1 = startOfValue - 1;
                 do
                 {
-                    // Skips quotes preceded by a backslash so escaped quotes stay inside the
-                    // value.
+                    // Skips quotes preceded by an odd number of backslashes so escaped quotes
+                    // stay inside the value.
                     idxOfClosingQuote1 = a_data.IndexOf("\"", idxOfClosingQuote1 + 1); //+1 to skip "
                 }
-                while(a_data[idxOfClosingQuote1 - 1] == '\\');
+                while((idxOfClosingQuote1 - a_data.Substring(0, idxOfClosingQuote1).TrimEnd('\\').Length) % 2 == 1);
                 // Plus 2 steps over the closing quote and the comma that separates value from
                 // name.
                 int startOfParamName = a_data.IndexOf("\"", idxOfClosingQuote1 + 2) + 1;
@@ -237,14 +237,9 @@ namespace MeldaLor.GalreraMessagesProvider
 
         public static string UnEscape(string source)
         {
-            string output = source.Replace(@"\n", "\n");
-            output = output.Replace(@"\r", "\r");
-            output = output.Replace("\\\"", "\""); //Unescape double quote
-            output = output.Replace(@"\'", "'"); //Unescape single quote
-            // Backslash is restored last; doing it first would turn an escaped backslash followed
-            // by n into a newline.
-            output = output.Replace(@"\\", @"\"); //Unescape backslash
-            return output;
+            // Each escape sequence is read once, from left to right, so an escaped backslash
+            // followed by n stays a backslash and an n.
+            return Regex.Replace(source, @"\\([\\nr""'])", m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "r" ? "\r" : m.Groups[1].Value);
         }
 
         /// <summary>
