@@ -135,6 +135,7 @@ namespace Galrera.Tests
                 }
             }
             Assert.Equal(4, new FileInfo(Path.Combine(l_dir, "Update.zip")).Length);
+            Assert.Equal(SecurityProtocolType.SystemDefault, ServicePointManager.SecurityProtocol);
             Assert.Empty(l_update.GetFiles());
             Assert.True((l_update.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly);
             Assert.Contains("Xcopy /s *", File.ReadAllText(Path.Combine(l_dir, "CopyUpdate.bat")));

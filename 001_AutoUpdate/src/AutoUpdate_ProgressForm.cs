@@ -74,13 +74,14 @@ namespace AutoUpdate
                 Directory.CreateDirectory(Path.Combine(AutoUpdate.APPLICATIONDIR, "Update"));
                 if (AutoUpdate.PROXY_NEEDED)
                     l_client.Proxy = AutoUpdate.PROXY;
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
                 l_client.DownloadFile(AutoUpdate.REMOTEURI + AutoUpdate.DOWNLOADFILENAME, Path.Combine(AutoUpdate.APPLICATIONDIR, "Update.zip"));
                 return true;
             }
-            catch (WebException)
+            catch (WebException ex)
             {
 #pragma warning disable 168
+                MessageBox.Show(AutoUpdate.ERRORMESSAGE + ex.Message);
             }
             catch (Exception ex)
 #pragma warning restore 168
