@@ -386,14 +386,14 @@ namespace MeldaLor
                             l_internetpage.m_guiHandler(l_message);
                             break;
                     }
-                    // Clears the handler's in-progress request marker once the message has been
-                    // handled. An exception skips this line and is swallowed by the empty catch.
-                    Request_Response_Handler.INSTANCE.PROCESSING = null;
                 }
                 catch (Exception)
                 {
 
                 }
+                // Clears the handler's in-progress request marker once the message has been
+                // handled, also when handling it threw.
+                Request_Response_Handler.INSTANCE.PROCESSING = null;
 
             }
         }
@@ -455,7 +455,7 @@ namespace MeldaLor
                 }
                 else
                 {
-                    UpdateGuiInDispatherThread(a_message);
+                    UpdateGuiInDispatherThread(new object[] { a_message });
                 }
             }
         }

@@ -88,7 +88,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         public ManagementObjectSearcher(ManagementScope scope, ObjectQuery query)
         {
@@ -100,6 +100,10 @@ namespace System.Management
         public ManagementObjectCollection Get()
         {
             return new ManagementObjectCollection(new List<ManagementObject>());
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -293,8 +293,8 @@ namespace MeldaLor.GALRERAAccess
 
             m_waiting_Identity_aborted = false;
             Thread.Sleep(3000);/// GALRERA's need some time..
-            Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GALRERA_Message(commands, E_MessageType.Identity));
             m_identityEvent.Reset();
+            Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GALRERA_Message(commands, E_MessageType.Identity));
             if (m_identityEvent.WaitOne(5000))
             {
                 if (!m_validIdentity)
@@ -343,8 +343,9 @@ namespace MeldaLor.GALRERAAccess
             m_bufferMutex.WaitOne();
             m_buffer.Append(a_data);
 
-            // Only the new chunk is tested for CRLF, not the whole buffer.
-            if (HasNewLine(a_data))
+            // The whole unread buffer is tested for CRLF, so a CR and LF that arrive in two chunks
+            // still wake the reader.
+            if (HasNewLine(m_buffer.ToString()))
             {
                 m_readEvent.Set();
             }
@@ -358,7 +359,7 @@ namespace MeldaLor.GALRERAAccess
         /// </summary>
         public bool Send(GalreraCommand a_data)
         {
-            bool result = true;
+            bool result = false;
             m_currentProcessingCommand = a_data;
 
             if (m_galreraConnected)
@@ -584,6 +585,8 @@ namespace MeldaLor.GALRERAAccess
                 m_galreraConnected = false;
                 m_driver.Disconnect();
             }
+            collection.Dispose();
+            searcher.Dispose();
 
             return m_galreraConnected;
         }

@@ -23,38 +23,41 @@ namespace MeldaLor.GALRERAAccess {
 
         public override void ConnectionLost(int a_errorCode) {
             m_cal.m_stateMutex.WaitOne();
-            m_cal.StopTimer();
-            m_cal.SetState(m_cal.NOT_CONNECTED);
-            this.ResetStateMachine();
-            m_cal.LinkStatus(false, "");
-            m_cal.m_stateMutex.ReleaseMutex();
+            try {
+                m_cal.StopTimer();
+                m_cal.SetState(m_cal.NOT_CONNECTED);
+                this.ResetStateMachine();
+                m_cal.LinkStatus(false, "");
+            }
+            finally { m_cal.m_stateMutex.ReleaseMutex(); }
         }
 
         public override void Timeout() {
             m_cal.m_stateMutex.WaitOne();
-
-            // With m_numberOfResend at 1, the first timeout only clears the buffer and restarts
-            // the timer; the second gives up.
-            if (m_resendCount < CAL_TIMEOUT.m_numberOfResend) 
-            {
-                m_resendCount++;
-                // Failures here are swallowed so the timer still restarts and the mutex is
-                // released.
-                try { m_cal.ClearBuffer(); }
-                catch (Exception) { }
-                m_cal.StartTimer();
-            } 
-            else 
-            {
-                m_resendCount = 0;
-                m_cal.StopTimer();
-                m_cal.SetState(m_cal.NOT_CONNECTED);
-                this.ResetStateMachine();
-                // The disconnect is reported with the no-response text in the current UI culture;
-                // ConnectionLost passes an empty message instead.
-                m_cal.LinkStatus(false, RequestController.Request_Response_Handler.INSTANCE.LANGUAGE_RESOURCE.GetString("ERROR_CONNECTION_NO_RESPONSE",(CultureInfo)CultureManager.UICulture));
+            try {
+                // With m_numberOfResend at 1, the first timeout only clears the buffer and restarts
+                // the timer; the second gives up.
+                if (m_resendCount < CAL_TIMEOUT.m_numberOfResend) 
+                {
+                    m_resendCount++;
+                    // Failures here are swallowed so the timer still restarts and the mutex is
+                    // released.
+                    try { m_cal.ClearBuffer(); }
+                    catch (Exception) { }
+                    m_cal.StartTimer();
+                } 
+                else 
+                {
+                    m_resendCount = 0;
+                    m_cal.StopTimer();
+                    m_cal.SetState(m_cal.NOT_CONNECTED);
+                    this.ResetStateMachine();
+                    // The disconnect is reported with the no-response text in the current UI culture;
+                    // ConnectionLost passes an empty message instead.
+                    m_cal.LinkStatus(false, RequestController.Request_Response_Handler.INSTANCE.LANGUAGE_RESOURCE.GetString("ERROR_CONNECTION_NO_RESPONSE",(CultureInfo)CultureManager.UICulture));
+                }
             }
-            m_cal.m_stateMutex.ReleaseMutex();
+            finally { m_cal.m_stateMutex.ReleaseMutex(); }
         }
 
 

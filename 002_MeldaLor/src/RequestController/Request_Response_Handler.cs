@@ -227,6 +227,11 @@ namespace MeldaLor.RequestController
             }
             catch (Exception)
             {
+                // A step that throws ends the request as failed, so the busy marker is cleared
+                // and identity waiters are released.
+                m_cal.CURRENTCOMMAND = null;
+                ((GALRERA_Message)a_data).RESPONSE_RESULT = E_MessageResult.Failed;
+                HandleGalreraResponse(a_data);
             }
             Monitor.Exit(this);
         }

@@ -55,7 +55,7 @@ namespace MeldaLor.UserInterface{
 
         /// <summary>
         /// Writes the report text to the chosen file, replacing any existing file of that name.
-        /// Errors are ignored, and finally closes the writer even when Write throws.
+        /// Errors are shown in a message box, and finally closes the writer even when Write throws.
         /// </summary>
         private void bt_save_diag_Click(object sender, RoutedEventArgs e)
         {
@@ -85,9 +85,9 @@ namespace MeldaLor.UserInterface{
                     
                     
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    //ignore
+                    Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message);
                 }
                 finally
                 {
@@ -103,8 +103,8 @@ namespace MeldaLor.UserInterface{
         }
         /// <summary>
         /// Writes the report to a timestamped text file under the application data folder, in its
-        /// EmailDiag subfolder, then attaches it to a new mail message in the default client. Any
-        /// failure along the way is ignored.
+        /// EmailDiag subfolder, then attaches it to a new mail message in the default client. A
+        /// failure along the way is shown in a message box.
         /// </summary>
         private void bt_email_diag_Click(object sender, RoutedEventArgs e)
         {
@@ -171,9 +171,9 @@ namespace MeldaLor.UserInterface{
                 message.ShowDialog();
             
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                //ignore
+                Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message);
             }
             finally
             {

@@ -77,7 +77,7 @@ namespace MeldaLor.UserInterface
                 writer = File.CreateText(fileName);
                 writer.Write(this.txt_box_diag.Text);
             }
-            catch (Exception){}
+            catch (Exception ex) { Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message); }
             finally
             {
                 if (writer != null)
@@ -123,8 +123,9 @@ namespace MeldaLor.UserInterface
 				message.Files.Add(fileName);
 				message.ShowDialog();
             }
-            catch (Exception)
-            {				
+            catch (Exception ex)
+            {
+                Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message);
             }
             finally
             {

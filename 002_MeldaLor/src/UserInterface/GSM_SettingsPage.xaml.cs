@@ -116,8 +116,8 @@ namespace MeldaLor.UserInterface
             }
 
             // -1 also marks text that does not parse as a long, so a typed "-1" shows as an error,
-            // the same as non-numeric text.
-            if (smsMax24h == -1)
+            // the same as non-numeric text and numbers outside 0..4294967295.
+            if (smsMax24h < 0 || smsMax24h > uint.MaxValue)
             {
                 txt_box_max_sms.Background = m_errorBrush;
             }
@@ -191,9 +191,8 @@ namespace MeldaLor.UserInterface
                 commandList.Add(new GalreraCommand("write_sms_last24h", txt_box_sms_last24.Text));
             }
 
-            // UpdateButtons only enables Save when the text parses as a long, but Convert.ToUInt32
-            // still throws for negative values or values above 4294967295. That exception is not
-            // caught here.
+            // UpdateButtons only enables Save when the text is a number from 0 to 4294967295, so
+            // Convert.ToUInt32 does not throw here.
             long smsMax24h = Convert.ToUInt32(txt_box_max_sms.Text);
             if (m_smsMax24h != smsMax24h)
             {
@@ -486,7 +485,7 @@ namespace MeldaLor.UserInterface
 
         /// <summary>
         /// Enables Undo when any control differs from its loaded value. Save also requires the max
-        /// SMS text to parse as a long other than -1. For example, "abc" gives -1, so Undo is
+        /// SMS text to be a number from 0 to 4294967295. For example, "abc" gives -1, so Undo is
         /// enabled but Save is not.
         /// </summary>
         public void UpdateButtons()
@@ -506,7 +505,7 @@ namespace MeldaLor.UserInterface
 
             // An empty field after ResetPage parses as -1, but it equals m_smsMax24h (-1), so
             // there is no change and the buttons stay disabled.
-            isError |= smsMax24h == -1;
+            isError |= smsMax24h < 0 || smsMax24h > uint.MaxValue;
 
             this.bt_undo.IsEnabled = enable;
             this.bt_save.IsEnabled = enable && !isError;

@@ -338,9 +338,8 @@ namespace MeldaLor.UserInterface
       }
       m_timer = null;
       m_setTime = false;
-      // m_FlashlogInterval is not set to -1 here, so flash interval highlighting stays active
-      // after a reset.
       m_logInterval = -1;
+      m_FlashlogInterval = -1;
       m_monitoredDevice = MonitoredDevice.DEVICE_UNKNOWN;
       ChangeBackGroundToOriginal();
       bt_save.IsEnabled = false;
@@ -530,9 +529,9 @@ namespace MeldaLor.UserInterface
       // difference.
       undoEnabled |= (m_logInterval != getUserConfiguredLogInterval());
       undoEnabled |= (m_FlashlogInterval!= getUserConfiguredFlashLogInterval()); 
-      // An unparsable memory-log interval blocks save but not undo. The flash interval is not
-      // checked here.
+      // An unparsable memory-log or flash-log interval blocks save but not undo.
       saveEnabled |= (getUserConfiguredLogInterval() < 0);
+      saveEnabled |= (getUserConfiguredFlashLogInterval() < 0);
       undoEnabled |= (m_monitoredDevice != (MonitoredDevice)cmb_monitored_device.SelectedIndex);
 
 

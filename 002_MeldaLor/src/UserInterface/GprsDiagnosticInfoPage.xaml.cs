@@ -58,8 +58,9 @@ namespace MeldaLor.UserInterface
       {
         File.WriteAllText(dlg.FileName, txt_box_diag.Text);
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message);
       }
     }
 
@@ -84,8 +85,9 @@ namespace MeldaLor.UserInterface
         email.Files.Add(filename);
         email.ShowDialog();
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message);
       }
     }
 

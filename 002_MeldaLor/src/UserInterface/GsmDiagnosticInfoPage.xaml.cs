@@ -94,8 +94,9 @@ namespace MeldaLor.UserInterface
         sw = File.CreateText(filename);
         sw.Write(txt_box_diag.Text);
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message);
       }
       finally
       {
@@ -154,8 +155,9 @@ namespace MeldaLor.UserInterface
         email.Files.Add(filename);
         email.ShowDialog();
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        Request_Response_Handler.INSTANCE.DispatchMessageBox(ex.Message);
       }
       finally
       {

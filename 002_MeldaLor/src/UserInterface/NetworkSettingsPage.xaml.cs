@@ -1539,17 +1539,16 @@ namespace MeldaLor.UserInterface
                                     m_ethDns2 = iab_dns2.IpAddress;
                                     break;
                                 // Proxy off is stored on the device as an empty server string. The
-                                // on/off baseline is therefore derived from the server text rather
-                                // than stored on its own.
+                                // on/off baseline is therefore derived from the server that was
+                                // sent rather than stored on its own.
                                 case "write_http_proxy":
-                                    m_httpProxyServer = txt_box_proxy_server.Text;
+                                    m_httpProxyServer = (cmbBox_proxy_on.SelectedIndex == 0) ? "" : txt_box_proxy_server.Text;
                                     m_httpProxyOn = (m_httpProxyServer == "") ? 0 : 1;
                                     break;
                                 case "write_http_proxy_port":
-                                    // This only runs for a port that GetUserSelectedPort accepted.
-                                    // An empty box would have sent the default port, but
-                                    // converting empty text here throws.
-                                    m_httpProxyPort = System.Convert.ToUInt16(txt_box_proxy_port.Text);
+                                    // This only runs for a port that GetUserSelectedPort accepted;
+                                    // an empty box sent the default port.
+                                    m_httpProxyPort = GetUserSelectedProxyPort();
                                     break;
                                 case "write_snmp_sys_name":
                                     m_snmpSysName = txt_snmp_sys_name.Text;
@@ -1573,7 +1572,7 @@ namespace MeldaLor.UserInterface
                                     m_snmpTrapDestIp = iab_snmp_trap_dest_ip.IpAddress;
                                     break;
                                 case "write_snmp_trap_dest_port":
-                                    m_snmpTrapDestPort = System.Convert.ToUInt16(txt_snmp_trap_dest_port.Text);
+                                    m_snmpTrapDestPort = GetUserSelectedSnmpTrapDestPort();
                                     break;
                                 case "write_snmp_ups_ident_name":
                                     m_snmpUpsIdentName = txt_snmp_ups_ident_name.Text;
@@ -1587,10 +1586,10 @@ namespace MeldaLor.UserInterface
                                 case "write_http_credentials":
                                     // The flag follows the radio state at response time. Empty
                                     // credentials were sent for "no authentication", so empty
-                                    // fields become the baselines.
+                                    // strings become the baselines.
                                     m_webUseAuth = ((rad_web_auth.IsChecked == true) && (rad_web_auth.IsChecked != null)) ? true : false;
-                                    m_webUsername = txt_web_username.Text;
-                                    m_webPassword = pass_web_password.Password;
+                                    m_webUsername = m_webUseAuth ? txt_web_username.Text : "";
+                                    m_webPassword = m_webUseAuth ? pass_web_password.Password : "";
                                     break;
                                 case "write_smtp_enabled":
                                     m_smtpEnabled = ((rad_smtp_enable.IsChecked == true) && (rad_smtp_enable.IsChecked != null)) ? true : false;
@@ -1599,7 +1598,7 @@ namespace MeldaLor.UserInterface
                                     m_smtpServer = txt_smtp_server.Text;
                                     break;
                                 case "write_smtp_port":
-                                    m_smtpPort = System.Convert.ToUInt16(txt_smtp_port.Text);
+                                    m_smtpPort = GetUserSelectedSmtpPort();
                                     break;
                                 case "write_smtp_auth":
                                     m_smtpAuth = (SmtpAuth)cmb_smtp_auth.SelectedIndex;

@@ -208,8 +208,9 @@ namespace MeldaLor.UserInterface.Forms
 
         /// <summary>
         /// Pre-edit converts the stored value into its editable form. Post-edit runs only when the
-        /// dialog returns text different from what it was given. The entry is removed and re-added
-        /// so the sort order holds. The count does not change, so the limit is unaffected.
+        /// dialog returns text different from what it was given; otherwise the entry stays as it
+        /// is. The entry is removed and re-added so the sort order holds. The count does not
+        /// change, so the limit is unaffected.
         /// </summary>
         private void EditCurrentString()
         {
@@ -221,7 +222,7 @@ namespace MeldaLor.UserInterface.Forms
                     editTitle, editToolTip, editPrefix, editPostfix);
                 if (editItem != toEdit && postEditCallback != null)
                     editItem = postEditCallback.Invoke(editItem);
-                if (editItem != currItem)
+                if (editItem != currItem && editItem != toEdit)
                 {
                     strings.Remove(currItem);
                     AddString(editItem);
