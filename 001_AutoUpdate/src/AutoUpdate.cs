@@ -200,13 +200,13 @@ namespace AutoUpdate
             l_found = l_found.Replace("\n", "");
             string[] lines = l_found.Split("\r".ToCharArray());
             string[] items = lines[0].Split(";".ToCharArray());
-            Version langoustineversion;
-            if (!Version.TryParse(Application.ProductVersion, out langoustineversion))
+            Version currentVersion;
+            if (!Version.TryParse(Application.ProductVersion, out currentVersion))
                 return false;
             Version found;
             if (!Version.TryParse(items[1], out found))
                 return false;
-            if ((Application.StartupPath.ToLower() + Path.DirectorySeparatorChar + items[0].ToLower() == Application.ExecutablePath.ToLower()) && (found.CompareTo(langoustineversion) > 0))
+            if ((Application.StartupPath.ToLower() + Path.DirectorySeparatorChar + items[0].ToLower() == Application.ExecutablePath.ToLower()) && (found.CompareTo(currentVersion) > 0))
             {
                 if (items[2].IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                     return false;
