@@ -13,7 +13,7 @@ using Xunit;
 namespace Galrera.Tests
 {
     /// <summary>
-    /// The auto-update jobs: the update check, the proxy dialog and the download (forms under Xvfb).
+    /// The auto-update library: the update check, the proxy dialog and the download (forms under Xvfb).
     /// </summary>
     public class AutoUpdateTests
     {

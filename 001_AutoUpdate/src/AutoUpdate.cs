@@ -132,7 +132,6 @@ namespace AutoUpdate
         private static bool ProxyNeeded()
         {
             bool l_needed = false;
-            WebClient client = new WebClient();
             try
             {
                 //system credentials
@@ -150,10 +149,6 @@ namespace AutoUpdate
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-            }
-            finally
-            {
-                client.Dispose();
             }
             return l_needed;
         }
@@ -184,10 +179,8 @@ namespace AutoUpdate
             }
             catch (WebException)
             {
-#pragma warning disable 168
             }
             catch (Exception ex)
-#pragma warning restore 168
             {
                 MessageBox.Show(s_ErrorMessage + ex.Message);
             }

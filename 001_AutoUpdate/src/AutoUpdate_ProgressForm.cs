@@ -47,9 +47,7 @@ namespace AutoUpdate
                         l_path.Attributes = FileAttributes.Normal;
                     }
                 }
-#pragma warning disable 168
-                catch (Exception ex)
-#pragma warning restore 168
+                catch (Exception)
                 {
                     //exception if the dir doesn't exist
                 }
@@ -80,11 +78,9 @@ namespace AutoUpdate
             }
             catch (WebException ex)
             {
-#pragma warning disable 168
                 MessageBox.Show(AutoUpdate.ERRORMESSAGE + ex.Message);
             }
             catch (Exception ex)
-#pragma warning restore 168
             {
                 MessageBox.Show(AutoUpdate.ERRORMESSAGE + ex.Message);
             }
@@ -111,7 +107,7 @@ namespace AutoUpdate
                     l_writer.WriteLine("call:uitpakken");
                     l_writer.WriteLine("call:kopieer");
                     l_writer.WriteLine("call:delete");
-                    l_writer.WriteLine("start \"\" " + QuoteBatchArgument((AutoUpdate.DOWNLOADFILENAME.Split(".".ToCharArray()))[0]));
+                    l_writer.WriteLine("start \"\" " + QuoteBatchArgument(AutoUpdate.DOWNLOADFILENAME.Split(".".ToCharArray())[0]));
                     l_writer.WriteLine("exit");
                     l_writer.WriteLine("");
                     l_writer.WriteLine(":uitpakken");
