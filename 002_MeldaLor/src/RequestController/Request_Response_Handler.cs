@@ -107,8 +107,8 @@ namespace MeldaLor.RequestController
         {
             if (a_message == null)
                 return;
-            string l_messuage = a_message.ToString();
-            MessageBox.Show(l_messuage, m_rm.GetString("EXCEPTION", CultureManager.UICulture), MessageBoxButton.OK, MessageBoxImage.Error);
+            string l_message = a_message.ToString();
+            MessageBox.Show(l_message, m_rm.GetString("EXCEPTION", CultureManager.UICulture), MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace MeldaLor.UserInterface
 
         private void bt_fac_Click(object sender, RoutedEventArgs e)
         {
-            List<GalreraCommand> l = new List<GalreraCommand>();
+            List<GalreraCommand> l_commands = new List<GalreraCommand>();
 
             string l_message = m_rm.GetString("ARE_YOU_SURE_PROGRAM_FACTORY", CultureManager.UICulture);
             string l_caption = m_rm.GetString("INFORMATION", CultureManager.UICulture);
@@ -90,13 +90,13 @@ namespace MeldaLor.UserInterface
                     // restarts with the restored settings.
                     GalreraCommand l_cmd = new GalreraCommand("write_factory_settings");
                     l_cmd.VALUE = "";
-                    l.Add(l_cmd);
+                    l_commands.Add(l_cmd);
 
                     l_cmd = new GalreraCommand("write_reset_galrera");
                     l_cmd.VALUE = "";
-                    l.Add(l_cmd);
+                    l_commands.Add(l_cmd);
 
-                    GALRERA_Message l_request = new GALRERA_Message(l, E_MessageType.RequestAndResonse);
+                    GALRERA_Message l_request = new GALRERA_Message(l_commands, E_MessageType.RequestAndResonse);
                     // Disabled until UpdateGui handles the response, to keep the user from sending
                     // a second restore request.
                     bt_fac.IsEnabled = false;

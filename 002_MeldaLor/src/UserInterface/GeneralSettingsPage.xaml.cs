@@ -90,8 +90,8 @@ namespace MeldaLor.UserInterface
       {
         try
         {
-          int text = getUserConfiguredLogInterval();
-          if (text != m_logInterval)
+          int interval = getUserConfiguredLogInterval();
+          if (interval != m_logInterval)
           {
             txt_log_interval.Background = m_changedBrush;
           }
@@ -115,14 +115,14 @@ namespace MeldaLor.UserInterface
       {
         try
         {
-          int text = getUserConfiguredFlashLogInterval();
+          int interval = getUserConfiguredFlashLogInterval();
           // A disabled combo yields 0 and an unparsable text yields -1, so both show the error
           // colour here.
-          if (text <= 0) // No text or invalid text will throw exception
+          if (interval <= 0) // No text or invalid text will throw exception
           {
             throw new Exception();
           }
-          if (text != m_FlashlogInterval)
+          if (interval != m_FlashlogInterval)
           {
             txt_flashlog_interval.Background = m_changedBrush;
           }
@@ -146,12 +146,12 @@ namespace MeldaLor.UserInterface
       //################################################
       //# Are you sure you want to proceed with
       //# programming the GALRERA
-      string arg = m_rm.GetString("ARE_YOU_SURE_PROGRAM", CultureManager.UICulture);
+      string message = m_rm.GetString("ARE_YOU_SURE_PROGRAM", CultureManager.UICulture);
       //################################################
-      string sender2 = m_rm.GetString("PROGRAMMING_GALRERA", CultureManager.UICulture);
+      string caption = m_rm.GetString("PROGRAMMING_GALRERA", CultureManager.UICulture);
       // Anything other than OK, including closing the dialog, abandons the save.
-      MessageBoxResult mbResult = MessageBox.Show(arg,
-        sender2, MessageBoxButton.OKCancel, MessageBoxImage.Warning);
+      MessageBoxResult mbResult = MessageBox.Show(message,
+        caption, MessageBoxButton.OKCancel, MessageBoxImage.Warning);
 
       switch (mbResult)
       {
@@ -368,7 +368,7 @@ namespace MeldaLor.UserInterface
     //------------------------------------------------------------------------------------------
 
     /// <summary>
-    /// Update screen with cno received from the device.
+    /// Update screen with data received from the device.
     /// </summary>
     public override void UpdateGui(GalreraMessagesProvider.GALRERA_Message a_message)
     {
@@ -398,8 +398,8 @@ namespace MeldaLor.UserInterface
                     {
                       // A missing key gives a null entry, and ToString then throws; the catch
                       // below shows that message.
-                      string arg2 = ht["log.interval"].ToString();
-                      if (arg2 == "0")
+                      string value = ht["log.interval"].ToString();
+                      if (value == "0")
                       {
                         cmb_logging_enabled.SelectedIndex = 0;
                         m_logInterval = 0;
@@ -407,14 +407,14 @@ namespace MeldaLor.UserInterface
                       else
                       {
                         cmb_logging_enabled.SelectedIndex = 1;
-                        txt_log_interval.Text = arg2;
+                        txt_log_interval.Text = value;
                         // Convert.ToInt16 throws above 32767 or on non-numeric text, which ends
                         // parsing of the remaining parameters.
-                        m_logInterval = Convert.ToInt16(arg2);
+                        m_logInterval = Convert.ToInt16(value);
                       }
 
-                      arg2 = ht["logFlash.interval"].ToString();
-                      if (arg2 == "0")
+                      value = ht["logFlash.interval"].ToString();
+                      if (value == "0")
                       {
                         cmb_flashlogging_enabled.SelectedIndex = 0;
                         m_FlashlogInterval = 0;
@@ -422,12 +422,12 @@ namespace MeldaLor.UserInterface
                       else
                       {
                         cmb_flashlogging_enabled.SelectedIndex = 1;
-                        txt_flashlog_interval.Text = arg2;
-                        m_FlashlogInterval = Convert.ToInt16(arg2);
+                        txt_flashlog_interval.Text = value;
+                        m_FlashlogInterval = Convert.ToInt16(value);
                       }
 
-                      arg2 = ht["uart.1.function"].ToString();
-                      m_monitoredDevice = (MonitoredDevice)Convert.ToInt16(arg2);
+                      value = ht["uart.1.function"].ToString();
+                      m_monitoredDevice = (MonitoredDevice)Convert.ToInt16(value);
                       // Out-of-range device codes become DEVICE_UNKNOWN (-1), which clears the
                       // combo selection and turns off change highlighting for it.
                       if ((m_monitoredDevice < MonitoredDevice.DEVICE_UNKNOWN) || (m_monitoredDevice > MonitoredDevice.DEVICE_LAST))
@@ -574,25 +574,25 @@ namespace MeldaLor.UserInterface
     {
       // Returns 0 when disabled, the typed number when enabled, or -1 when enabled with text that
       // does not parse.
-      int text = 0;
+      int interval = 0;
       // Could log enabled but no time specified
-      if ((cmb_logging_enabled.SelectedIndex != 0) && (!Int32.TryParse(txt_log_interval.Text, out text)))
+      if ((cmb_logging_enabled.SelectedIndex != 0) && (!Int32.TryParse(txt_log_interval.Text, out interval)))
       {
-        text = -1;
+        interval = -1;
       }
-      return text;
+      return interval;
     }
     //------------------------------------------------------------------------------------------
 
     int getUserConfiguredFlashLogInterval()
     {
-      int text = 0;
+      int interval = 0;
       // Could log enabled but no time specified
-      if ((cmb_flashlogging_enabled.SelectedIndex != 0) && (!Int32.TryParse(txt_flashlog_interval.Text, out text)))
+      if ((cmb_flashlogging_enabled.SelectedIndex != 0) && (!Int32.TryParse(txt_flashlog_interval.Text, out interval)))
       {
-        text = -1;
+        interval = -1;
       }
-      return text;
+      return interval;
     }
     //------------------------------------------------------------------------------------------
   }

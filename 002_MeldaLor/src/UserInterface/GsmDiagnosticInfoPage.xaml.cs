@@ -137,10 +137,10 @@ namespace MeldaLor.UserInterface
         else
         {
           // folder already exists, try to delete existing files
-          System.IO.DirectoryInfo fileDIAndSettings = new DirectoryInfo(folderName + @"\EmailDiag");
+          System.IO.DirectoryInfo emailDiagDir = new DirectoryInfo(folderName + @"\EmailDiag");
           // Only .txt files in EmailDiag are considered for removal.
-          System.IO.FileInfo[] filesAndSettings = fileDIAndSettings.GetFiles("*.txt");
-          foreach (System.IO.FileInfo file in filesAndSettings)
+          System.IO.FileInfo[] emailDiagFiles = emailDiagDir.GetFiles("*.txt");
+          foreach (System.IO.FileInfo file in emailDiagFiles)
           {
             // make sure we don't remove the current file
             if (file.Name != (filename + time + ".txt")) file.Delete();

@@ -826,7 +826,7 @@ namespace MeldaLor.UserInterface
 
         protected void Save_Click(object sender, RoutedEventArgs e)
         {
-            List<GalreraMessagesProvider.GalreraCommand> t_r4_param_array = new List<GalreraMessagesProvider.GalreraCommand>();
+            List<GalreraMessagesProvider.GalreraCommand> t_commands = new List<GalreraMessagesProvider.GalreraCommand>();
             // Texts come from the resource manager in the current UI culture so the confirmation
             // follows the selected language.
             string ProgramWarning = m_rm.GetString("ARE_YOU_SURE_PROGRAM", Infralution.Localization.Wpf.CultureManager.UICulture);
@@ -837,7 +837,7 @@ namespace MeldaLor.UserInterface
             {
                 if (m_gprsEnabled != cmbBox_gprsEnabled.SelectedIndex)
                 {
-                    t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_gprs_enabled", cmbBox_gprsEnabled.SelectedIndex));
+                    t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_gprs_enabled", cmbBox_gprsEnabled.SelectedIndex));
                 }
 
                 // GPRS details are sent only while GPRS is on. Edits made while it is off are not
@@ -847,16 +847,16 @@ namespace MeldaLor.UserInterface
                     // GPRS is on
                     if (m_gprsApn != txt_box_apn.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_apn", txt_box_apn.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_apn", txt_box_apn.Text));
                     }
 
                     if (m_gprsUser != txt_box_gprs_user.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_gprs_user", txt_box_gprs_user.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_gprs_user", txt_box_gprs_user.Text));
                     }
                     if (m_gprsPassword != txt_box_gprs_password.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_gprs_pass", txt_box_gprs_password.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_gprs_pass", txt_box_gprs_password.Text));
                     }
                 }
 
@@ -864,7 +864,7 @@ namespace MeldaLor.UserInterface
                 // state cannot be read as true or false.
                 if ((m_ethDhcpEnabled != radio_bt_auto_ip_setting.IsChecked) || (radio_bt_auto_ip_setting.IsChecked == null))
                 {
-                    t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_DHCP_setting", (radio_bt_auto_ip_setting.IsChecked == true) ? 1 : 0));
+                    t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_DHCP_setting", (radio_bt_auto_ip_setting.IsChecked == true) ? 1 : 0));
                 }
 
                 // Static addresses are written only in static mode. In DHCP mode the device
@@ -873,27 +873,27 @@ namespace MeldaLor.UserInterface
                 {
                     if (m_ethIpAddress != iab_ip_address.IpAddress)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_IP_address", iab_ip_address.IpAddress));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_IP_address", iab_ip_address.IpAddress));
                     }
    
                     if (m_ethNetMask != iab_mask.IpAddress)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_mask", iab_mask.IpAddress));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_mask", iab_mask.IpAddress));
                     }
     
                     if (m_ethGateway != iab_gateway.IpAddress)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_gateway", iab_gateway.IpAddress));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_gateway", iab_gateway.IpAddress));
                     }
  
                     if (m_ethDns1 != iab_dns1.IpAddress)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_DNS1", iab_dns1.IpAddress));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_DNS1", iab_dns1.IpAddress));
                     }
   
                     if (m_ethDns2 != iab_dns2.IpAddress)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_DNS2", iab_dns2.IpAddress));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_DNS2", iab_dns2.IpAddress));
                     }
                 }
 
@@ -903,7 +903,7 @@ namespace MeldaLor.UserInterface
                     {
                         // Turning the proxy off is expressed by writing an empty server. No
                         // separate on/off command exists.
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_http_proxy", ""));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_http_proxy", ""));
                     }
                 }
 
@@ -916,14 +916,14 @@ namespace MeldaLor.UserInterface
                         // The trimmed value is written back into the box so that the baseline
                         // taken from the box on the write response equals what was sent.
                         txt_box_proxy_server.Text = userProxyServer;
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_http_proxy", userProxyServer));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_http_proxy", userProxyServer));
                     }
                     // An empty port box sends the default 80, because GetUserSelectedPort
                     // substitutes it.
                     int userProxyPort = GetUserSelectedProxyPort();
                     if (m_httpProxyPort != userProxyPort)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_http_proxy_port", userProxyPort));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_http_proxy_port", userProxyPort));
                     }
                 }
                 // Both SNMP and SMTP are written only when their keys were present on load;
@@ -932,49 +932,49 @@ namespace MeldaLor.UserInterface
                 {
                     if (m_snmpSysName != txt_snmp_sys_name.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_sys_name", txt_snmp_sys_name.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_sys_name", txt_snmp_sys_name.Text));
                     }
                     if (m_snmpSysContact != txt_snmp_sys_contact.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_sys_contact", txt_snmp_sys_contact.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_sys_contact", txt_snmp_sys_contact.Text));
                     }
                     if (m_snmpSysLocation != txt_snmp_sys_location.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_sys_location", txt_snmp_sys_location.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_sys_location", txt_snmp_sys_location.Text));
                     }
                     if (m_snmpRoCommunity != txt_snmp_ro_community.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ro_community", txt_snmp_ro_community.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ro_community", txt_snmp_ro_community.Text));
                     }
                     if (m_snmpRwCommunity != txt_snmp_rw_community.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_rw_community", txt_snmp_rw_community.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_rw_community", txt_snmp_rw_community.Text));
                     }
                     if (m_snmpTrapCommunity != txt_snmp_trap_community.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_trap_community", txt_snmp_trap_community.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_trap_community", txt_snmp_trap_community.Text));
                     }
                     if (m_snmpTrapDestIp != iab_snmp_trap_dest_ip.IpAddress)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_trap_dest_ip", iab_snmp_trap_dest_ip.IpAddress));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_trap_dest_ip", iab_snmp_trap_dest_ip.IpAddress));
                     }
                     int userTrapDestPort = GetUserSelectedSnmpTrapDestPort();
                     if (m_snmpTrapDestPort != userTrapDestPort)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_trap_dest_port", userTrapDestPort));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_trap_dest_port", userTrapDestPort));
                     }
                     if (m_snmpUpsIdentName != txt_snmp_ups_ident_name.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ups_ident_name", txt_snmp_ups_ident_name.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ups_ident_name", txt_snmp_ups_ident_name.Text));
                     }
                     if (m_snmpUpsIdentAttachedDevices != txt_snmp_ups_ident_attached_devices.Text)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ups_ident_attached_devices", txt_snmp_ups_ident_attached_devices.Text));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ups_ident_attached_devices", txt_snmp_ups_ident_attached_devices.Text));
                     }
                     long userLowBatTime = GetUserSelectedSnmpLowBatTime();
                     if (m_snmpUpsLowBatTime != userLowBatTime)
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ups_low_bat_config_time", userLowBatTime));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_snmp_ups_low_bat_config_time", userLowBatTime));
                     }
                 }
                 // Only the switch to "no authentication" is written here, as empty credentials.
@@ -984,7 +984,7 @@ namespace MeldaLor.UserInterface
                 {
                     if ((rad_web_auth.IsChecked != true) && (rad_web_auth.IsChecked != null))
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_http_credentials", ""));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_http_credentials", ""));
                     }
                 }
                 if ((rad_web_auth.IsChecked == true) && (rad_web_auth.IsChecked != null))
@@ -999,14 +999,14 @@ namespace MeldaLor.UserInterface
                         string httpCredentials = txt_web_username.Text + ":" + pass_web_password.Password;
                         byte[] httpCredentialsBytes = Encoding.ASCII.GetBytes(httpCredentials);
                         httpCredentials = System.Convert.ToBase64String(httpCredentialsBytes);
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_http_credentials", httpCredentials));
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_http_credentials", httpCredentials));
                     }
                 }
                 if (m_smtpSupported)
                 {
                     if ((m_smtpEnabled != rad_smtp_enable.IsChecked) || (rad_smtp_enable.IsChecked == null)) // if checked
                     {
-                        t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_enabled", (rad_smtp_enable.IsChecked == true) ? 1 : 0)); // build command
+                        t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_enabled", (rad_smtp_enable.IsChecked == true) ? 1 : 0)); // build command
                     }
 
                     if ((rad_smtp_enable.IsChecked == true) && (rad_smtp_enable.IsChecked != null)) // if checked
@@ -1017,29 +1017,29 @@ namespace MeldaLor.UserInterface
                             // Same as the proxy server: the box is made to hold the trimmed text
                             // that the baseline will be copied from.
                             txt_smtp_server.Text = userSmtpServer;
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_server", userSmtpServer));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_server", userSmtpServer));
                         }
                         int userSmtpPort = GetUserSelectedSmtpPort();
                         if (m_smtpPort != userSmtpPort)
                         {
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_port", userSmtpPort));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_port", userSmtpPort));
                         }
                         // The combo index is sent as the numeric auth type, the same value read
                         // from "smtp.auth".
                         if (m_smtpAuth != (SmtpAuth)cmb_smtp_auth.SelectedIndex)
                         {
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_auth", cmb_smtp_auth.SelectedIndex));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_auth", cmb_smtp_auth.SelectedIndex));
                         }
                         // With auth None, the user and password are not sent even if edited.
                         if (cmb_smtp_auth.SelectedIndex > 0)
                         {
                             if (m_smtpUser != txt_smtp_user.Text)
                             {
-                                t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_user", txt_smtp_user.Text));
+                                t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_user", txt_smtp_user.Text));
                             }
                             if (m_smtpPassword != pass_smtp_password.Password)
                             {
-                                t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_password", pass_smtp_password.Password));
+                                t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_password", pass_smtp_password.Password));
                             }
                         }
                         string userSenderName = GetUserSelectedSmtpSenderName();
@@ -1048,41 +1048,41 @@ namespace MeldaLor.UserInterface
                             // Keeps the box equal to the trimmed name that was sent, so the
                             // baseline set from the box on response matches the device.
                             txt_smtp_sender_name.Text = userSenderName;
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_sender_name", userSenderName));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_sender_name", userSenderName));
                         }
                         if (m_smtpSenderEmail != txt_smtp_sender_email.Text)
                         {
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_sender_email", txt_smtp_sender_email.Text));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_sender_email", txt_smtp_sender_email.Text));
                         }
                         if (m_smtpSubject != txt_smtp_subject.Text)
                         {
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_subject", txt_smtp_subject.Text));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_subject", txt_smtp_subject.Text));
                         }
                         if (m_smtpToList != txt_smtp_to_list.Text)
                         {
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_to_list", txt_smtp_to_list.Text));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_to_list", txt_smtp_to_list.Text));
                         }
                         if (m_smtpCcList != txt_smtp_cc_list.Text)
                         {
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_cc_list", txt_smtp_cc_list.Text));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_cc_list", txt_smtp_cc_list.Text));
                         }
                         if (m_smtpBccList != txt_smtp_bcc_list.Text)
                         {
-                            t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_bcc_list", txt_smtp_bcc_list.Text));
+                            t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_smtp_bcc_list", txt_smtp_bcc_list.Text));
                         }
                     }
                 }
                 // The reset command is added last so the device restarts only after every write
                 // queued before it. It is sent even when no setting changed.
-                t_r4_param_array.Add(new GalreraMessagesProvider.GalreraCommand("write_reset_galrera"));
+                t_commands.Add(new GalreraMessagesProvider.GalreraCommand("write_reset_galrera"));
                 // All writes go out as one request. Each write_* tag in the response is handled in
                 // UpdateGui, which is where the stored baselines are updated.
-                GalreraMessagesProvider.GALRERA_Message t_r4_message = new GalreraMessagesProvider.GALRERA_Message(t_r4_param_array, GalreraMessagesProvider.E_MessageType.RequestAndResonse);
+                GalreraMessagesProvider.GALRERA_Message t_message = new GalreraMessagesProvider.GALRERA_Message(t_commands, GalreraMessagesProvider.E_MessageType.RequestAndResonse);
                 // Both buttons are disabled while the request is pending. UpdateButtons runs again
                 // when the response arrives.
                 bt_save.IsEnabled = false;
                 bt_undo.IsEnabled = false;
-                Request_Response_Handler.INSTANCE.DispatchGalreraRequest(t_r4_message);
+                Request_Response_Handler.INSTANCE.DispatchGalreraRequest(t_message);
             }
         }
 
@@ -1166,8 +1166,8 @@ namespace MeldaLor.UserInterface
             // loaded" markers.
             if (Request_Response_Handler.INSTANCE.VGRCONNECTED)
             {
-                List<GalreraMessagesProvider.GalreraCommand> t_r3_param_array = new List<GalreraMessagesProvider.GalreraCommand>() { new GalreraMessagesProvider.GalreraCommand("read_all_param") };
-                Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GalreraMessagesProvider.GALRERA_Message(t_r3_param_array, GalreraMessagesProvider.E_MessageType.RequestAndResonse));
+                List<GalreraMessagesProvider.GalreraCommand> t_commands = new List<GalreraMessagesProvider.GalreraCommand>() { new GalreraMessagesProvider.GalreraCommand("read_all_param") };
+                Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GalreraMessagesProvider.GALRERA_Message(t_commands, GalreraMessagesProvider.E_MessageType.RequestAndResonse));
                 // One-shot timer. After 5000 ms it requests the current IP configuration once, and
                 // Timeout.Infinite prevents repeats. The callback runs on a thread-pool thread.
                 m_ethInitialIpInfoRequestTimer = new Timer(RequestInitialIpInfo, null, 5000, System.Threading.Timeout.Infinite);
@@ -1947,8 +1947,8 @@ namespace MeldaLor.UserInterface
             // The button stays disabled until a read_current_ip_config response re-enables it,
             // which prevents overlapping refresh requests.
             this.cmd_eth_update_current_values.IsEnabled = false;
-            List<GalreraMessagesProvider.GalreraCommand> t_r0_param_array = new List<GalreraMessagesProvider.GalreraCommand>() { new GalreraMessagesProvider.GalreraCommand("read_current_ip_config") };
-            Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GalreraMessagesProvider.GALRERA_Message(t_r0_param_array, GalreraMessagesProvider.E_MessageType.RequestAndResonse));
+            List<GalreraMessagesProvider.GalreraCommand> t_commands = new List<GalreraMessagesProvider.GalreraCommand>() { new GalreraMessagesProvider.GalreraCommand("read_current_ip_config") };
+            Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GalreraMessagesProvider.GALRERA_Message(t_commands, GalreraMessagesProvider.E_MessageType.RequestAndResonse));
         }
 
         /// <summary>

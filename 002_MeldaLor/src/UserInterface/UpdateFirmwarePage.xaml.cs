@@ -85,20 +85,20 @@ namespace MeldaLor.UserInterface
 
             Grid grid = (Grid)mainWindow.FindName("MainGrid");
             var statusBar = (StatusBar)grid.FindName("galreraStatusBar");
-            Label label1 = (Label)statusBar.FindName("lb_internetbusy");
-            ProgressBar bar1 = (ProgressBar)statusBar.FindName("internet_progressBar");
+            Label busyLabel = (Label)statusBar.FindName("lb_internetbusy");
+            ProgressBar busyBar = (ProgressBar)statusBar.FindName("internet_progressBar");
 
             if (a_on == true)
             {
-                label1.Visibility = Visibility.Visible;
-                bar1.Visibility = Visibility.Visible;
-                bar1.IsIndeterminate = true;
+                busyLabel.Visibility = Visibility.Visible;
+                busyBar.Visibility = Visibility.Visible;
+                busyBar.IsIndeterminate = true;
             }
             else
             {
-                label1.Visibility = Visibility.Hidden;
-                bar1.IsIndeterminate = false;
-                bar1.Visibility = Visibility.Hidden;
+                busyLabel.Visibility = Visibility.Hidden;
+                busyBar.IsIndeterminate = false;
+                busyBar.Visibility = Visibility.Hidden;
             }
         }
 
@@ -138,12 +138,11 @@ namespace MeldaLor.UserInterface
             }
 
             //current version
-            List<GalreraCommand> lcommands = new List<GalreraCommand>();
+            List<GalreraCommand> commands = new List<GalreraCommand>();
 
             //retrieve new versions; write in page gui
-            GalreraCommand c1 = new GalreraCommand("read_firmware_versions");
-            lcommands.Add(c1);
-            Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GALRERA_Message(lcommands, E_MessageType.RequestAndResonse));
+            commands.Add(new GalreraCommand("read_firmware_versions"));
+            Request_Response_Handler.INSTANCE.DispatchGalreraRequest(new GALRERA_Message(commands, E_MessageType.RequestAndResonse));
         }
 
 
@@ -224,9 +223,8 @@ namespace MeldaLor.UserInterface
         /// </summary>
         private static void DispatchAskProxyInfo(object a_callback)
         {
-            RetrieveInternetCallback rc = (RetrieveInternetCallback)a_callback;
             //Asks the proxy information in a seperate dialog executed by a thread from the threadpool
-            FirmwareHandler.AskProxyInfo(rc);
+            FirmwareHandler.AskProxyInfo((RetrieveInternetCallback)a_callback);
         }
 
         /// <summary>
@@ -239,18 +237,18 @@ namespace MeldaLor.UserInterface
         }
 
 
-        private static void AllFirmwareFilesRetrieved(Object a__list)
+        private static void AllFirmwareFilesRetrieved(Object a_list)
         {
         }
 
 
-        private static void OverviewFileRetrieved(Object a__list)
+        private static void OverviewFileRetrieved(Object a_list)
         {
         }
 
 
         //when we reached the task to retrieve the info from the internet in the RetrieveInternetCallbacks..
-        private static void InternetTaskEnded(Object a__list)
+        private static void InternetTaskEnded(Object a_list)
         {
         }
 
@@ -305,7 +303,7 @@ namespace MeldaLor.UserInterface
             else
                 MessageBox.Show(m_rm.GetString("FILENAME_DOESNOT_EXIST", CultureManager.UICulture), m_rm.GetString("EXCEPTION", CultureManager.UICulture), MessageBoxButton.OK, MessageBoxImage.Error);
             
-            return filename; ;
+            return filename;
         }
 
 
