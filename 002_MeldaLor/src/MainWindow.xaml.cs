@@ -40,7 +40,7 @@ namespace MeldaLor
         /// Static, so it is shared by every MainWindow; it holds the page that LinkOn navigates
         /// back to after a reconnect.
         /// </summary>
-        private static BasePage l_currentPage;
+        private static BasePage currentPage;
         private static ResourceManager resourceManager;
 
         public string FirmwareVersion { get; set; }
@@ -82,7 +82,7 @@ namespace MeldaLor
             pages.Add(PageType.LIVE_SMS_TRACE, new UiPage(this.Live_SMS_trace, new LiveSMSTracePage()));
 
             // Set the default startup page.
-            l_currentPage = GetPage(DefaultPage);
+            currentPage = GetPage(DefaultPage);
             // Indicate that triggering of an item selected event is currently turned on.
             triggerOnItemSelected = true;
 
@@ -141,7 +141,7 @@ namespace MeldaLor
                 {
                     // A busy page keeps the frame where it is; the user gets a message box
                     // instead, shown from a pool thread so this handler does not block.
-                    if (!l_currentPage.PageBusy())
+                    if (!currentPage.PageBusy())
                     {
                         TreeViewItem element = (TreeViewItem)sender;
 
@@ -154,24 +154,24 @@ namespace MeldaLor
                         if (element == e.OriginalSource)
                         {
                             // Get the current page.
-                            l_currentPage = GetPage(element);
+                            currentPage = GetPage(element);
 
                             // only activate page when we are connected
                             if (Request_Response_Handler.INSTANCE.VGRCONNECTED)
                             {
-                                l_currentPage.firmwareVersionRemote = FirmwareVersion;
+                                currentPage.firmwareVersionRemote = FirmwareVersion;
 
                                 // de Navigate MOET maar 1 keer met de pagina aangeroepen worden anders
                                 // wijkt de status van het DispatcherObject af van wat het moet zijn
                                 // en wordt er dus een exceptie gegenereerd.
                                 // Dus pagina's die in de pages{} buffer staan mogen niet opnieuw als argument
                                 // in de Navigate-functie worden gezet!
-                                frame1.Navigate(l_currentPage);
+                                frame1.Navigate(currentPage);
                                 // The page is disabled while RetrievePageInfo runs so the user
                                 // cannot edit fields that are still being filled.
-                                l_currentPage.IsEnabled = false;
-                                l_currentPage.RetrievePageInfo();
-                                l_currentPage.IsEnabled = true;
+                                currentPage.IsEnabled = false;
+                                currentPage.RetrievePageInfo();
+                                currentPage.IsEnabled = true;
                            }
                        }
                     }
@@ -303,9 +303,9 @@ namespace MeldaLor
             if (a_connected)
             {
                 // start GUI as it should be
-                l_currentPage.firmwareVersionRemote = FirmwareVersion;                
-                frame1.Navigate(l_currentPage);
-                l_currentPage.RetrievePageInfo();
+                currentPage.firmwareVersionRemote = FirmwareVersion;                
+                frame1.Navigate(currentPage);
+                currentPage.RetrievePageInfo();
             }
             else
             {
@@ -431,8 +431,7 @@ namespace MeldaLor
             // from a pool thread.
             if (this.Dispatcher.Thread != Thread.CurrentThread)
             {
-                Callback _DispatcherPriority = new Callback(CloseApplicationDispatcher);
-                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, _DispatcherPriority, new object[] { null });
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Callback(CloseApplicationDispatcher), new object[] { null });
             }
             else
             {
@@ -450,8 +449,7 @@ namespace MeldaLor
             {
                 if (this.Dispatcher.Thread != Thread.CurrentThread)
                 {
-                    Callback _DispatcherPriority = new Callback(UpdateGuiInDispatherThread);
-                    this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, _DispatcherPriority, new object[] { a_message });
+                    this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Callback(UpdateGuiInDispatherThread), new object[] { a_message });
                 }
                 else
                 {

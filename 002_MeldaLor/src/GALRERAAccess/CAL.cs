@@ -43,7 +43,7 @@ namespace MeldaLor.GALRERAAccess
         private String m_galreraFirmwareVersion;
 
         // This is the time in milliseconds, before the SW goes to waitstate Timout
-        private const int timeout_sec = 60000;
+        private const int timeout_ms = 60000;
 
         public readonly CAL_STATE NOT_CONNECTED;
         public readonly CAL_STATE CONNECTED;
@@ -176,7 +176,7 @@ namespace MeldaLor.GALRERAAccess
 
             // Created with a 60 s due time and stopped at once, so it runs only after StartTimer
             // or FirstStartTimer.
-            m_timer = new Timer(Timeout, null, timeout_sec, timeout_sec);
+            m_timer = new Timer(Timeout, null, timeout_ms, timeout_ms);
             StopTimer();
 
             SetState(NOT_CONNECTED);
@@ -197,12 +197,12 @@ namespace MeldaLor.GALRERAAccess
         /// <param name="a_event">Event handler for reading wiat pattern</param>
         private void ReadBufferThread(Object a_event)
         {
-            AutoResetEvent m_event = (AutoResetEvent)a_event;
+            AutoResetEvent readEvent = (AutoResetEvent)a_event;
             s_readThreadBuffer = "";
 
             while (true)
             {
-                m_event.WaitOne();
+                readEvent.WaitOne();
                 s_readThreadBuffer = ReadStringBuffer();
 
                 // Before identity is valid, data is processed without taking m_stateMutex.
@@ -232,7 +232,7 @@ namespace MeldaLor.GALRERAAccess
             return result;
         }
 
-        private void Timeout(Object m_state)
+        private void Timeout(Object a_state)
         {
             // Timer callbacks arrive on pool threads. The lock on this serialises them with
             // ValidIdentity, so a timeout waits while an identity check is in progress.
@@ -495,19 +495,19 @@ namespace MeldaLor.GALRERAAccess
 
         public void StopTimer()
         {
-            // A due time of -1 disables the timer, and the period is then unused.
-            m_timer.Change(-1, timeout_sec);
+            // An infinite due time disables the timer, and the period is then unused.
+            m_timer.Change(System.Threading.Timeout.Infinite, timeout_ms);
         }
 
         public void TriggerTimerDirect()
         {
-            m_timer.Change(0, timeout_sec);
+            m_timer.Change(0, timeout_ms);
         }
 
         public void StartTimer()
         {
             // First fires after 60 s (60000 ms), then every 60 s until changed.
-            m_timer.Change(timeout_sec, timeout_sec);
+            m_timer.Change(timeout_ms, timeout_ms);
         }
 
         public void FirstStartTimer()
