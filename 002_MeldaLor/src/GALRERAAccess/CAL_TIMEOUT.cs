@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using MeldaLor.RequestController;
 using Infralution.Localization.Wpf;
 
@@ -54,7 +53,7 @@ namespace MeldaLor.GALRERAAccess {
                     this.ResetStateMachine();
                     // The disconnect is reported with the no-response text in the current UI culture;
                     // ConnectionLost passes an empty message instead.
-                    m_cal.LinkStatus(false, RequestController.Request_Response_Handler.INSTANCE.LANGUAGE_RESOURCE.GetString("ERROR_CONNECTION_NO_RESPONSE",(CultureInfo)CultureManager.UICulture));
+                    m_cal.LinkStatus(false, RequestController.Request_Response_Handler.INSTANCE.LANGUAGE_RESOURCE.GetString("ERROR_CONNECTION_NO_RESPONSE", CultureManager.UICulture));
                 }
             }
             finally { m_cal.m_stateMutex.ReleaseMutex(); }

@@ -224,7 +224,7 @@ namespace MeldaLor.UserInterface
             // IsValidPhoneNumber.
             var commandList = new List<GalreraCommand>
             {
-                new GalreraCommand("write_test_sms", $"\"{phNumber}\",\"{"GALRERA Configuration Test SMS"}\"")
+                new GalreraCommand("write_test_sms", $"\"{phNumber}\",\"GALRERA Configuration Test SMS\"")
             };
 
             var msg = new GALRERA_Message(commandList, E_MessageType.RequestAndResonse);

@@ -65,7 +65,7 @@ namespace MeldaLor.UserInterface
             sfd.Filter = "Text documents(.txt)|*.txt";
             // ShowDialog returns null or false when the user cancels; both end the handler with
             // nothing written.
-            if (!(bool)(sfd.ShowDialog() ?? false))
+            if (!(sfd.ShowDialog() ?? false))
             {
                 return;
             }
