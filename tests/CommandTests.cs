@@ -7,7 +7,7 @@ using Xunit;
 namespace Galrera.Tests
 {
     /// <summary>
-    /// The settings, diagnostic and firmware jobs below their pages: what is sent, and each reply
+    /// The commands of the settings, diagnostic and firmware pages: what is sent, and each reply
     /// handed in through CAL's receive path and read back the way the page reads it.
     /// </summary>
     public class CommandTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Galrera.Tests
 {
     /// <summary>
-    /// The device link (job 4): start without a modem, replies through CAL's receive path, the
+    /// The device link: start without a modem, replies through CAL's receive path, the
     /// identity check, link loss and the serial driver's own rules.
     /// </summary>
     public class DeviceLinkTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Galrera.Tests
 {
     /// <summary>
-    /// The firmware downloads of the Update firmware page (job 11), from a server on this machine.
+    /// The firmware downloads of the Update firmware page, from a server on this machine.
     /// </summary>
     public class FirmwareHandlerTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Galrera.Tests
 {
     /// <summary>
-    /// E-mailing a diagnostic report (job 9): the recipients handed to Simple MAPI.
+    /// E-mailing a diagnostic report: the recipients handed to Simple MAPI.
     /// </summary>
     public class MapiMailMessageTests
     {
